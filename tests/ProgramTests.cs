@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+public class ProgramTests : IDisposable
+{
+    // A fresh working folder, and a fresh HOME for the isolated and X.509 stores.
+    readonly string work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+    readonly string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+    public void Dispose()
+    {
+        Directory.Delete(work, true);
+        Directory.Delete(home, true);
+    }
+
+    static string Exe(string name)
+    {
+        return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".exe");
+    }
+
+    // Starts "mono <program>.exe <args>" as a user does and returns its exit code and output.
+    int Run(string program, string args, out string output, string input = "")
+    {
+        var info = new ProcessStartInfo("mono", "\"" + Exe(program) + "\" " + args)
+        {
+            WorkingDirectory = work,
+            UseShellExecute = false,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        info.EnvironmentVariables["HOME"] = home;
+        using (var process = Process.Start(info))
+        {
+            process.StandardInput.Write(input);
+            process.StandardInput.Close();
+            var error = process.StandardError.ReadToEndAsync();
+            output = process.StandardOutput.ReadToEnd() + error.Result;
+            process.WaitForExit();
+            return process.ExitCode;
+        }
+    }
+
+    string Work(string file)
+    {
+        return Path.Combine(work, file);
+    }
+
+    [Fact]
+    public void DemandDemoPrintsUserAndSecuredClassInformation()
+    {
+        string output;
+        Assert.Equal(0, Run("004_DemandSample", "", out output));
+        Assert.Matches("^Current User:.+\nIs Administrator: (True|False)\nComputer Name: .+\nOS Version: .+\nCurrency Symbol: .+\nDateTime Format: .+\n", output);
+    }
+
+    [Fact]
+    public void InheritedSecuredClassAddsTheLanguage()
+    {
+        string output;
+        Assert.Equal(0, Run("005_AccessInheritedSecuredAssemblyNa", "", out output));
+        Assert.Matches("^Current User:.+\nIs Administrator: (True|False)\nComputer Name: .+\nOS Version: .+\nCurrency Symbol: .+\nDateTime Format: .+\n\nLanguage: .+\n$", output);
+    }
+
+    [Fact]
+    public void SampleAppCreatesFooAndIsolatedBar()
+    {
+        string output;
+        Assert.Equal(0, Run("002_part", "", out output));
+        Assert.True(File.Exists(Work("foo.txt")));
+        Assert.Single(Directory.GetFiles(home, "bar.txt", SearchOption.AllDirectories));
+    }
+
+    [Fact]
+    public void SecondSampleAppOpensOnlyAnExistingFoo()
+    {
+        string output;
+        Assert.NotEqual(0, Run("006_part", "", out output));
+        Assert.Contains("FileNotFoundException", output);
+        File.WriteAllText(Work("foo.txt"), "");
+        Assert.Equal(0, Run("006_part", "", out output));
+    }
+
+    [Fact]
+    public void SandboxRunsTheTargetsEntryPoint()
+    {
+        string output;
+        Run("003_SandBoxing", "", out output);
+        Assert.Equal("Usage: Sandbox <assembly>\n", output);
+        Assert.Equal(0, Run("003_SandBoxing", "\"" + Exe("002_part") + "\"", out output));
+        Assert.True(File.Exists(Work("foo.txt")));
+    }
+}
