@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Xml;
 using Xunit;
 
 public class ProgramTests : IDisposable
@@ -91,5 +92,32 @@ public class ProgramTests : IDisposable
         Assert.Equal("Usage: Sandbox <assembly>\n", output);
         Assert.Equal(0, Run("003_SandBoxing", "\"" + Exe("002_part") + "\"", out output));
         Assert.True(File.Exists(Work("foo.txt")));
+    }
+
+    [Fact]
+    public void EncryptOrderThenDecryptOrderGivesTheOrderBack()
+    {
+        string order = "<order><item>Widget</item><billing><card>4111-1111</card></billing><shipping><address>12 Elm Street</address></shipping></order>";
+        File.WriteAllText(Work("order.xml"), order);
+        string output;
+        Assert.Equal(0, Run("007_part", "order.xml", out output));
+        var document = new XmlDocument();
+        document.Load(Work("order.xml"));
+        Assert.Equal("EncryptedData", document.DocumentElement.LocalName);
+        foreach (string value in new[] { "Widget", "4111-1111", "12 Elm Street" })
+            Assert.DoesNotContain(value, document.OuterXml);
+        Assert.Equal(0, Run("011_KeyManager", "order.xml", out output));
+        document.Load(Work("order.xml"));
+        Assert.Equal(order, document.DocumentElement.OuterXml);
+    }
+
+    [Fact]
+    public void OrderProgramsPrintTheirUsageOnAWrongArgumentCount()
+    {
+        string output;
+        Run("007_part", "", out output);
+        Assert.Equal("Usage: EncryptOrder ordername\n", output);
+        Run("011_KeyManager", "a b", out output);
+        Assert.Equal("Usage: DecryptOrder ordername\n", output);
     }
 }

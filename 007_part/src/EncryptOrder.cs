@@ -18,7 +18,7 @@ public abstract class EncryptOrder
             Console.WriteLine("Loading keys...");
             SymmetricAlgorithm cl_key = KeyManager.GetKey(KeyManager.Keys.Company)
                 as SymmetricAlgorithm;
-            RSA bill_key = KeyManager.GetKey(KeyManager.Keys.Billing) as RSA;
+            RSA bill_key = KeyManager.GetKey(KeyManager.Keys.BillingPublic) as RSA;
             SymmetricAlgorithm ship_key = KeyManager.GetKey(KeyManager.Keys.Shipping)
                 as SymmetricAlgorithm;
             Console.WriteLine("Encrypting...");

@@ -1,8 +1,70 @@
+extern alias KeyStore;
+using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
+using KeyManager;
 abstract public class DecryptOrder
     {
+        public static void Main(string[] args)
+        {
+            if (args.Length != 1)
+                Console.WriteLine("Usage: DecryptOrder ordername");
+            else
+            {
+                Console.WriteLine("Loading order from {0}...", args[0]);
+                XmlDocument doc = new XmlDocument();
+                doc.Load(args[0]);
+                XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+                ns.AddNamespace("xenc", EncryptedXml.XmlEncNamespaceUrl);
+                Console.WriteLine("Decrypting...");
+                XmlNodeList found;
+                // The company layer comes off first; the billing and shipping layers it held are
+                // found on the next pass.
+                while ((found = doc.SelectNodes("//xenc:EncryptedData", ns)).Count > 0)
+                {
+                    // Collected first, because each Decrypt changes the document.
+                    List<EncryptedInfo> infos = new List<EncryptedInfo>();
+                    foreach (XmlElement element in found)
+                    {
+                        EncryptedData ed = new EncryptedData();
+                        ed.LoadXml(element);
+                        EncryptedKey ek = null;
+                        foreach (KeyInfoClause clause in ed.KeyInfo)
+                            if (clause is KeyInfoEncryptedKey)
+                                ek = (clause as KeyInfoEncryptedKey).EncryptedKey;
+                        infos.Add(new EncryptedInfo(ed, element, ek));
+                    }
+                    foreach (EncryptedInfo info in infos)
+                        Decrypt(info.EncryptedData, info.Original, info.EncryptedKey,
+                            GetKey(info.EncryptedKey));
+                }
+                Console.WriteLine("Saving decrypted order...");
+                doc.Save(args[0]);
+            }
+        }
+
+        /// <summary>
+        /// Returns the key that the EncryptedKey's KeyName names, as EncryptOrder named them.
+        /// </summary>
+        static object GetKey(EncryptedKey encryptedKey)
+        {
+            string name = null;
+            foreach (KeyInfoClause clause in encryptedKey.KeyInfo)
+                if (clause is KeyInfoName)
+                    name = (clause as KeyInfoName).Value;
+            switch (name)
+            {
+                case "company":
+                    return KeyStore::KeyManager.GetKey(KeyStore::KeyManager.Keys.Company);
+                case "billing":
+                    return KeyStore::KeyManager.GetKey(KeyStore::KeyManager.Keys.BillingPrivate);
+                case "shipping":
+                    return KeyStore::KeyManager.GetKey(KeyStore::KeyManager.Keys.Shipping);
+            }
+            return null;
+        }
 
         /// <summary>
         /// Unwraps the session key with the RSA or symmetric key, decrypts the data and splices the
