@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
 using System.Xml;
 using Xunit;
 
@@ -119,5 +121,43 @@ public class ProgramTests : IDisposable
         Assert.Equal("Usage: EncryptOrder ordername\n", output);
         Run("011_KeyManager", "a b", out output);
         Assert.Equal("Usage: DecryptOrder ordername\n", output);
+    }
+
+    // A certificate "CN=Program Test" with its private key, under the password "exportable".
+    static readonly string Pfx = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "test.pfx");
+
+    [Fact]
+    public void X509DemoAddsShowsAndRemovesACertificate()
+    {
+        string output;
+        Run("012_part", "", out output);
+        Assert.Equal("Usage: X509Demo.exe <-add|-remove|-show|-sign|-verify>\n", output);
+        Assert.Equal(0, Run("012_part", "-add \"" + Pfx + "\"", out output));
+        Run("012_part", "-show", out output);
+        Assert.Contains("1: CN=Program Test", output);
+        Assert.Equal(0, Run("012_part", "-remove", out output, "1\n"));
+        Run("012_part", "-show", out output);
+        Assert.DoesNotContain("CN=Program Test", output);
+    }
+
+    [Fact]
+    public void X509DemoVerifiesAnEnvelopingSignature()
+    {
+        var certificate = new X509Certificate2(Pfx, "exportable");
+        var document = new XmlDocument();
+        document.LoadXml("<order>Widget</order>");
+        var signedXml = new SignedXml { SigningKey = certificate.PrivateKey, KeyInfo = new KeyInfo() };
+        signedXml.AddObject(new DataObject("order", null, null, document.DocumentElement));
+        signedXml.AddReference(new Reference("#order"));
+        signedXml.KeyInfo.AddClause(new KeyInfoX509Data(certificate));
+        signedXml.ComputeSignature();
+        string signature = signedXml.GetXml().OuterXml;
+        string output;
+        File.WriteAllText(Work("signature.xml"), signature);
+        Run("012_part", "-verify signature.xml", out output);
+        Assert.Equal("Valid signature\n", output);
+        File.WriteAllText(Work("signature.xml"), signature.Replace("Widget", "Gadget"));
+        Run("012_part", "-verify signature.xml", out output);
+        Assert.Equal("Invalid signature\n", output);
     }
 }

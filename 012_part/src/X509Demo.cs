@@ -6,6 +6,8 @@ using System.Text;
 using System.Xml;
 
 using System.Security.Cryptography.Xml;
+using X509CertificateEx = System.Security.Cryptography.X509Certificates.X509Certificate2;
+using X509CertificateExCollection = System.Security.Cryptography.X509Certificates.X509Certificate2Collection;
 
 public class X509Demo
 {
