@@ -51,12 +51,15 @@ public class ProgramTests : IDisposable
         return Path.Combine(work, file);
     }
 
+    // The principal's lines, then SecuredClass's.
+    const string SecuredOutput = "^Current User:.+\nIs Administrator: (True|False)\nComputer Name: .+\nOS Version: .+\nCurrency Symbol: .+\nDateTime Format: .+\n";
+
     [Fact]
     public void DemandDemoPrintsUserAndSecuredClassInformation()
     {
         string output;
         Assert.Equal(0, Run("004_DemandSample", "", out output));
-        Assert.Matches("^Current User:.+\nIs Administrator: (True|False)\nComputer Name: .+\nOS Version: .+\nCurrency Symbol: .+\nDateTime Format: .+\n", output);
+        Assert.Matches(SecuredOutput, output);
     }
 
     [Fact]
@@ -64,7 +67,7 @@ public class ProgramTests : IDisposable
     {
         string output;
         Assert.Equal(0, Run("005_AccessInheritedSecuredAssemblyNa", "", out output));
-        Assert.Matches("^Current User:.+\nIs Administrator: (True|False)\nComputer Name: .+\nOS Version: .+\nCurrency Symbol: .+\nDateTime Format: .+\n\nLanguage: .+\n$", output);
+        Assert.Matches(SecuredOutput + "\nLanguage: .+\n$", output);
     }
 
     [Fact]
