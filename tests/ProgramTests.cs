@@ -138,6 +138,8 @@ public class ProgramTests : IDisposable
         Assert.Equal(0, Run("012_part", "-add \"" + Pfx + "\"", out output));
         Run("012_part", "-show", out output);
         Assert.Contains("1: CN=Program Test", output);
+        Assert.Equal(0, Run("012_part", "-sign order.xml", out output, "\n"));
+        Assert.Contains("No certificate selected", output);
         Assert.Equal(0, Run("012_part", "-remove", out output, "1\n"));
         Run("012_part", "-show", out output);
         Assert.DoesNotContain("CN=Program Test", output);
@@ -157,6 +159,11 @@ public class ProgramTests : IDisposable
         string signature = signedXml.GetXml().OuterXml;
         string output;
         File.WriteAllText(Work("signature.xml"), signature);
+        Run("012_part", "-verify signature.xml", out output);
+        Assert.Equal("Invalid signature\n", output);
+        // Mono's root store for this HOME; the certificate is trusted from here on.
+        string roots = Directory.CreateDirectory(Path.Combine(home, ".config", ".mono", "certs", "Trust")).FullName;
+        File.WriteAllBytes(Path.Combine(roots, "test.cer"), certificate.RawData);
         Run("012_part", "-verify signature.xml", out output);
         Assert.Equal("Valid signature\n", output);
         File.WriteAllText(Work("signature.xml"), signature.Replace("Widget", "Gadget"));

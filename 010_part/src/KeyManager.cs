@@ -32,8 +32,9 @@ public abstract class KeyManager
 	public static object GetKey(Keys which)
     {
         // Key text is read before the switch, so every type needs a matching embedded resource.
-        StreamReader rdr = new StreamReader(GetRawKey(which));
-        string str = rdr.ReadToEnd();
+        string str;
+        using (StreamReader rdr = new StreamReader(GetRawKey(which)))
+            str = rdr.ReadToEnd();
 
         switch(which)
         {

@@ -48,7 +48,11 @@ public class X509Demo
 	{
 		// must select a certificate with private key available
 		X509CertificateExCollection certs = ShowCertificates ();
-		// Only the first selected certificate signs; if nothing was selected this index fails.
+		// Only the first selected certificate signs; with nothing selected there is nothing to sign.
+		if (certs.Count == 0) {
+			Console.WriteLine ("No certificate selected");
+			return;
+		}
 		X509CertificateEx cert = certs [0];
 
 		SignedXml signedXml = new SignedXml ();
@@ -94,7 +98,15 @@ public class X509Demo
 		XmlElement xmlDigitalSignature = doc.SelectSingleNode ("//ds:Signature", manager) as XmlElement;
 		signedXml.LoadXml (xmlDigitalSignature);
 
-		Console.WriteLine (signedXml.CheckSignature () ? "Valid signature" : "Invalid signature");
+		// The signer's certificate, the first one embedded, must match the signature and chain up
+		// to a root trusted here; a key that merely matches its own embedded certificate is not enough.
+		X509CertificateEx cert = null;
+		foreach (KeyInfoClause clause in signedXml.KeyInfo) {
+			KeyInfoX509Data data = clause as KeyInfoX509Data;
+			if (cert == null && data != null && data.Certificates != null)
+				cert = new X509CertificateEx ((X509Certificate) data.Certificates [0]);
+		}
+		Console.WriteLine (cert != null && signedXml.CheckSignature (cert, false) ? "Valid signature" : "Invalid signature");
 	}
 	
 	// Get certificates from our store
