@@ -6,8 +6,6 @@ using System.Text;
 using System.Xml;
 
 using System.Security.Cryptography.Xml;
-using X509CertificateEx = System.Security.Cryptography.X509Certificates.X509Certificate2;
-using X509CertificateExCollection = System.Security.Cryptography.X509Certificates.X509Certificate2Collection;
 
 public class X509Demo
 {
@@ -47,13 +45,13 @@ public class X509Demo
 	private static void SignDocument ()
 	{
 		// must select a certificate with private key available
-		X509CertificateExCollection certs = ShowCertificates ();
+		X509Certificate2Collection certs = ShowCertificates ();
 		// Only the first selected certificate signs; with nothing selected there is nothing to sign.
 		if (certs.Count == 0) {
 			Console.WriteLine ("No certificate selected");
 			return;
 		}
-		X509CertificateEx cert = certs [0];
+		X509Certificate2 cert = certs [0];
 
 		SignedXml signedXml = new SignedXml ();
 		signedXml.SigningKey = cert.PrivateKey;
@@ -100,22 +98,22 @@ public class X509Demo
 
 		// The signer's certificate, the first one embedded, must match the signature and chain up
 		// to a root trusted here; a key that merely matches its own embedded certificate is not enough.
-		X509CertificateEx cert = null;
+		X509Certificate2 cert = null;
 		foreach (KeyInfoClause clause in signedXml.KeyInfo) {
 			KeyInfoX509Data data = clause as KeyInfoX509Data;
 			if (cert == null && data != null && data.Certificates != null)
-				cert = new X509CertificateEx ((X509Certificate) data.Certificates [0]);
+				cert = (X509Certificate2) data.Certificates [0];
 		}
 		Console.WriteLine (cert != null && signedXml.CheckSignature (cert, false) ? "Valid signature" : "Invalid signature");
 	}
 	
 	// Get certificates from our store
-	private static X509CertificateExCollection ShowCertificates ()
+	private static X509Certificate2Collection ShowCertificates ()
 	{
 		X509Store store = new X509Store (storeName, StoreLocation.CurrentUser);
 		store.Open (OpenFlags.ReadOnly);
 
-		X509CertificateExCollection certificatesSelected;
+		X509Certificate2Collection certificatesSelected;
 		// Opens the selection dialog over the store's certificates; the result holds only what the
 		// user picked, so it may be empty.
 		certificatesSelected = store.Certificates.Select ("CoolStore's certificates", "Please select a certificate to sign with", X509SelectionFlag.MultiSelection);
@@ -128,7 +126,7 @@ public class X509Demo
 	private static void RemoveCertificatesFromStore ()
 	{
 		// select the certificates we want to remove from our store
-		X509CertificateExCollection coolCerts = ShowCertificates ();
+		X509Certificate2Collection coolCerts = ShowCertificates ();
 	
 		X509Store store = new X509Store (storeName, StoreLocation.CurrentUser);
 		store.Open (OpenFlags.ReadWrite);
@@ -142,7 +140,7 @@ public class X509Demo
 	private static void AddCertificatesToStore ()
 	{
 		// read certificate(s) from the file
-		X509CertificateExCollection certs = new X509CertificateExCollection ();
+		X509Certificate2Collection certs = new X509Certificate2Collection ();
 		certs.Import (fileName, "exportable",
 			X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
