@@ -16,7 +16,7 @@ public abstract class EncryptOrder
             doc.Load(args[0]);
             EncryptedXml xml = new EncryptedXml(doc);
             Console.WriteLine("Loading keys...");
-            SymmetricAlgorithm cl_key = KeyManager.GetKey(KeyManager.Keys.Company)
+            SymmetricAlgorithm company_key = KeyManager.GetKey(KeyManager.Keys.Company)
                 as SymmetricAlgorithm;
             RSA bill_key = KeyManager.GetKey(KeyManager.Keys.BillingPublic) as RSA;
             SymmetricAlgorithm ship_key = KeyManager.GetKey(KeyManager.Keys.Shipping)
@@ -29,7 +29,7 @@ public abstract class EncryptOrder
             Encrypt(xml, doc.SelectSingleNode("/order/shipping") as XmlElement,
                 ship_key, "shipping");
             // Encrypt order
-            Encrypt(xml, doc.DocumentElement, cl_key, "company");
+            Encrypt(xml, doc.DocumentElement, company_key, "company");
             Console.WriteLine("Saving encrypted order...");
             // Saving over the input file replaces the plaintext order. It is only reached after
             // every section has been encrypted.
@@ -64,9 +64,9 @@ public abstract class EncryptOrder
         // unwrapped.
         if (key is RSA) // billing
             ek.EncryptionMethod = new EncryptionMethod(EncryptedXml.XmlEncRSA15Url);
-        else if (key is TripleDES) // order
+        else if (key is TripleDES) // shipping
             ek.EncryptionMethod = new EncryptionMethod(EncryptedXml.XmlEncTripleDESKeyWrapUrl);
-        else if (key is Rijndael) // shipping
+        else if (key is Rijndael) // order
             ek.EncryptionMethod = new EncryptionMethod(EncryptedXml.XmlEncAES256KeyWrapUrl);
 
         KeyInfoName ken = new KeyInfoName();
