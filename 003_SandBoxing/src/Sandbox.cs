@@ -28,10 +28,10 @@ namespace SandBoxing
             // the allmembershipcondition
             AppDomain domain = AppDomain.CreateDomain("MySandboxAppdomain");
             PolicyLevel level = PolicyLevel.CreateAppDomainLevel();
-            AllMembershipCondition sameSite = new AllMembershipCondition();
+            AllMembershipCondition allMembership = new AllMembershipCondition();
             PermissionSet permissions = level.GetNamedPermissionSet("Internet");
             PolicyStatement allMemberStatement = new PolicyStatement(permissions);
-            CodeGroup group = new UnionCodeGroup(sameSite, allMemberStatement);
+            CodeGroup group = new UnionCodeGroup(allMembership, allMemberStatement);
 
             // The root group matches every assembly, so all code loaded into the domain is granted
             // only the Internet permission set.
