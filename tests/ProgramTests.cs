@@ -58,7 +58,7 @@ public class ProgramTests : IDisposable
     public void DemandDemoPrintsUserAndSecuredClassInformation()
     {
         string output;
-        Assert.Equal(0, Run("004_DemandSample", "", out output));
+        Assert.Equal(0, Run("DemandSample", "", out output));
         Assert.Matches(SecuredOutput, output);
     }
 
@@ -66,7 +66,7 @@ public class ProgramTests : IDisposable
     public void InheritedSecuredClassAddsTheLanguage()
     {
         string output;
-        Assert.Equal(0, Run("005_AccessInheritedSecuredAssemblyNa", "", out output));
+        Assert.Equal(0, Run("AccessInheritedSecuredAssemblyNamespace", "", out output));
         Assert.Matches(SecuredOutput + "\nLanguage: .+\n$", output);
     }
 
@@ -74,7 +74,7 @@ public class ProgramTests : IDisposable
     public void SampleAppCreatesFooAndIsolatedBar()
     {
         string output;
-        Assert.Equal(0, Run("002_part", "", out output));
+        Assert.Equal(0, Run("IsolatedStorageSample", "", out output));
         Assert.True(File.Exists(Work("foo.txt")));
         Assert.Single(Directory.GetFiles(home, "bar.txt", SearchOption.AllDirectories));
     }
@@ -83,19 +83,19 @@ public class ProgramTests : IDisposable
     public void SecondSampleAppOpensOnlyAnExistingFoo()
     {
         string output;
-        Assert.NotEqual(0, Run("006_part", "", out output));
+        Assert.NotEqual(0, Run("OpenFileSample", "", out output));
         Assert.Contains("FileNotFoundException", output);
         File.WriteAllText(Work("foo.txt"), "");
-        Assert.Equal(0, Run("006_part", "", out output));
+        Assert.Equal(0, Run("OpenFileSample", "", out output));
     }
 
     [Fact]
     public void SandboxRunsTheTargetsEntryPoint()
     {
         string output;
-        Run("003_SandBoxing", "", out output);
+        Run("SandBoxing", "", out output);
         Assert.Equal("Usage: Sandbox <assembly>\n", output);
-        Assert.Equal(0, Run("003_SandBoxing", "\"" + Exe("002_part") + "\"", out output));
+        Assert.Equal(0, Run("SandBoxing", "\"" + Exe("IsolatedStorageSample") + "\"", out output));
         Assert.True(File.Exists(Work("foo.txt")));
     }
 
@@ -105,13 +105,13 @@ public class ProgramTests : IDisposable
         string order = "<order><item>Widget</item><billing><card>4111-1111</card></billing><shipping><address>12 Elm Street</address></shipping></order>";
         File.WriteAllText(Work("order.xml"), order);
         string output;
-        Assert.Equal(0, Run("007_part", "order.xml", out output));
+        Assert.Equal(0, Run("EncryptOrder", "order.xml", out output));
         var document = new XmlDocument();
         document.Load(Work("order.xml"));
         Assert.Equal("EncryptedData", document.DocumentElement.LocalName);
         foreach (string value in new[] { "Widget", "4111-1111", "12 Elm Street" })
             Assert.DoesNotContain(value, document.OuterXml);
-        Assert.Equal(0, Run("011_KeyManager", "order.xml", out output));
+        Assert.Equal(0, Run("DecryptOrder", "order.xml", out output));
         document.Load(Work("order.xml"));
         Assert.Equal(order, document.DocumentElement.OuterXml);
     }
@@ -120,9 +120,9 @@ public class ProgramTests : IDisposable
     public void OrderProgramsPrintTheirUsageOnAWrongArgumentCount()
     {
         string output;
-        Run("007_part", "", out output);
+        Run("EncryptOrder", "", out output);
         Assert.Equal("Usage: EncryptOrder ordername\n", output);
-        Run("011_KeyManager", "a b", out output);
+        Run("DecryptOrder", "a b", out output);
         Assert.Equal("Usage: DecryptOrder ordername\n", output);
     }
 
@@ -133,15 +133,15 @@ public class ProgramTests : IDisposable
     public void X509DemoAddsShowsAndRemovesACertificate()
     {
         string output;
-        Run("012_part", "", out output);
+        Run("X509Demo", "", out output);
         Assert.Equal("Usage: X509Demo.exe <-add|-remove|-show|-sign|-verify>\n", output);
-        Assert.Equal(0, Run("012_part", "-add \"" + Pfx + "\"", out output));
-        Run("012_part", "-show", out output);
+        Assert.Equal(0, Run("X509Demo", "-add \"" + Pfx + "\"", out output));
+        Run("X509Demo", "-show", out output);
         Assert.Contains("1: CN=Program Test", output);
-        Assert.Equal(0, Run("012_part", "-sign order.xml", out output, "\n"));
+        Assert.Equal(0, Run("X509Demo", "-sign order.xml", out output, "\n"));
         Assert.Contains("No certificate selected", output);
-        Assert.Equal(0, Run("012_part", "-remove", out output, "1\n"));
-        Run("012_part", "-show", out output);
+        Assert.Equal(0, Run("X509Demo", "-remove", out output, "1\n"));
+        Run("X509Demo", "-show", out output);
         Assert.DoesNotContain("CN=Program Test", output);
     }
 
@@ -159,15 +159,15 @@ public class ProgramTests : IDisposable
         string signature = signedXml.GetXml().OuterXml;
         string output;
         File.WriteAllText(Work("signature.xml"), signature);
-        Run("012_part", "-verify signature.xml", out output);
+        Run("X509Demo", "-verify signature.xml", out output);
         Assert.Equal("Invalid signature\n", output);
         // Mono's root store for this HOME; the certificate is trusted from here on.
         string roots = Directory.CreateDirectory(Path.Combine(home, ".config", ".mono", "certs", "Trust")).FullName;
         File.WriteAllBytes(Path.Combine(roots, "test.cer"), certificate.RawData);
-        Run("012_part", "-verify signature.xml", out output);
+        Run("X509Demo", "-verify signature.xml", out output);
         Assert.Equal("Valid signature\n", output);
         File.WriteAllText(Work("signature.xml"), signature.Replace("Widget", "Gadget"));
-        Run("012_part", "-verify signature.xml", out output);
+        Run("X509Demo", "-verify signature.xml", out output);
         Assert.Equal("Invalid signature\n", output);
     }
 }
