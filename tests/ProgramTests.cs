@@ -80,7 +80,7 @@ public class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void SecondSampleAppOpensOnlyAnExistingFoo()
+    public void OpenFileSampleOpensOnlyAnExistingFoo()
     {
         string output;
         Assert.NotEqual(0, Run("OpenFileSample", "", out output));
